@@ -858,13 +858,13 @@ public class ProRacingAI
                 {
                     input.throttle = 1;
                     input.brake = 0;
-                    input.steering += 1;
+                    input.steering = 1;
                 }
                 else
                 {
                     input.throttle = 0;
                     input.brake = 1;
-                    input.steering -= -1;
+                    input.steering = -1;
                 }
             }
         }
@@ -905,7 +905,7 @@ public class ProRacingAI
             timeStuck = 0;
         }
         
-        if(respawn.respawnOnStuck && Mathf.Abs(steeringAngle) > 90)
+        if(respawn.respawnOnWrongWay && Mathf.Abs(steeringAngle) > 90)
         {
             // The count goes up once for each wrong-way episode, on its first frame, not on every
             // frame.
@@ -933,12 +933,12 @@ public class ProRacingAI
         _isOutOfTrack = (currentAngle < 0 && currentDistance > currentLeftDistance) || 
                         (currentAngle > 0 && currentDistance > currentRightDistance);
         
-        // An open path has no wrap, so near its end the car is sent back to the start and the
-        // percentage history is cleared.
+        // An open path has no wrap, so near its end the car is sent back to the start, where the
+        // percentage history restarts.
         if(_trackPercentage >= 0.98f && !racingLine.closedPath)
         {
             Debug.Log("Respawn Respawn Respawn");
-            previousTrackPercentage = -1;
+            previousTrackPercentage = 0;
             _trackPercentage = -1;
             _Respawn();
         }
