@@ -52,7 +52,7 @@ for(int step = 1; step <= 180 * 50 && controller.ai.lapNumber < 2; ++step)
     }
     wasAtCheckpoint = atCheckpoint;
 
-    if(step % 50 == 0)
+    if(step % 50 == 0 || controller.ai.lapNumber == 2)
     {
         car.SendMessage("OnDrawGizmos");
         Gizmos.lines.Clear();
