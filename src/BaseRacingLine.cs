@@ -26,7 +26,7 @@ public class BaseRacingLine : MonoBehaviour
     {
         percentage = Wrap(percentage);
         Vector3Spline spline = Vector3Spline.instance;
-        Vector3 ahead = spline.GetPoint(racingLinePositionControlPoints, closedPath, Wrap(percentage + 0.001f)) 
+        Vector3 ahead = spline.GetPoint(racingLinePositionControlPoints, closedPath, Wrap(percentage + 0.001f))
                       - spline.GetPoint(racingLinePositionControlPoints, closedPath, Wrap(percentage - 0.001f));
         TrackSector sector = GetTrackInformation(percentage);
 
