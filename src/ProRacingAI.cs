@@ -395,7 +395,7 @@ public class ProRacingAI
             {
                 navMeshAgent = transform.GetComponent<NavMeshAgent>();
             }
-            if(navMeshAgent)
+            if(navMeshAgent && mOvrideDest)
             {
                 // The agent target is moved 105 units down from the override position.
                 navMeshAgent.destination = mOvrideDest.position + new Vector3(0, -105, 0);

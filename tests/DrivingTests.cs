@@ -151,6 +151,10 @@ public class DrivingTests : Scene
         Body().position = new Vector3(0, 0, 190);
         ai.Respawn();
         Assert.Equal(new Vector3(0, 1, 190), Body().position);
+
+        // Clearing the target hands the car back to the racing line.
+        ai.OvrideDest = null;
+        Assert.Equal(0, Input(ai).handBreak);
     }
 
     [Fact]
